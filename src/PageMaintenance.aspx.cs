@@ -456,7 +456,7 @@ public partial class Page_PageMaintenance : System.Web.UI.Page
         {
             int projectID = projectModeList[0].ProjectID;
 
-            if (recommendDAL.GetModel(projectID, recommendCategory) == null)
+            if (recommendDAL.GetModel(projectID, recommendCategory, categoryId) == null)
             {
                 using (TransactionScope ts = new TransactionScope())
                 {
@@ -515,7 +515,7 @@ public partial class Page_PageMaintenance : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            RecordFailedOperation(RecommendCategory.DiscoverSucceedProject);
+            RecordFailedOperation(RecommendCategory.FirstPageRecommendated);
             Logger.WriteErrorLog(ex);
         }
     }
