@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -75,8 +76,8 @@ namespace QuasaLia.WADAL.Projects
                 ProjectID = (int)r["ProjectID"],
                 RecommendCategory = (string)r["RecommendCategory"],
                 ProjectCategoryID = r["ProjectCategoryID"] as int?,
-                CreatedBy = (string)r["CreatedBy"],
-                CreatedTime = (System.DateTime)r["CreatedTime"]
+                CreatedBy = r["CreatedBy"] as string,
+                CreatedTime = (DateTime)r["CreatedTime"]
             }).FirstOrDefault();
         }
 
