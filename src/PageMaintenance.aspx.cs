@@ -196,20 +196,20 @@ public partial class Page_PageMaintenance : System.Web.UI.Page
     {
         // Single quotes are doubled so the name stays inside the filter's string literal. For
         // example, O'Neil becomes 'O''Neil'.
-        string filer = "ProjectName='" + projectName.Replace("'", "''") + "'";
+        string filter = "ProjectName='" + projectName.Replace("'", "''") + "'";
         if (category == RecommendCategory.IndexSucceedProject)
         {
             // Only the home page succeeded list restricts candidates to projects in Succeed
             // status. The other lists accept a project in any status.
-            filer = filer + " AND Status='" + ProjectStatus.Succeed.ToString() + "'";
+            filter = filter + " AND Status='" + ProjectStatus.Succeed.ToString() + "'";
         }
 
-        var projectModeList = projectDAL.GetModelList(filer);
+        var projectModelList = projectDAL.GetModelList(filter);
 
-        if (projectModeList.Count > 0)
+        if (projectModelList.Count > 0)
         {
             // If several projects share the name, the first one returned is used.
-            int projectID = projectModeList[0].ProjectID;
+            int projectID = projectModelList[0].ProjectID;
 
             if (recommendDAL.GetModel(projectID, category) == null)
             {
@@ -449,12 +449,12 @@ public partial class Page_PageMaintenance : System.Web.UI.Page
     /// </summary>
     private void AddDiscoverFLRecommend(RecommendCategory recommendCategory, string projectName, int categoryId)
     {
-        string filer = "ProjectName='" + projectName.Replace("'", "''") + "'";
+        string filter = "ProjectName='" + projectName.Replace("'", "''") + "'";
 
-        var projectModeList = projectDAL.GetModelList(filer);
-        if (projectModeList.Count > 0)
+        var projectModelList = projectDAL.GetModelList(filter);
+        if (projectModelList.Count > 0)
         {
-            int projectID = projectModeList[0].ProjectID;
+            int projectID = projectModelList[0].ProjectID;
 
             if (recommendDAL.GetModel(projectID, recommendCategory, categoryId) == null)
             {
